@@ -41,12 +41,12 @@ namespace org.OpenMI.Backbone
 		public double GetPower(DimensionBase baseQuantity) { return _powers[(int) baseQuantity]; }
 	}
 
-	public class Quantity
+	public class Quantity(Unit unit, string description, string id, ValueType valueType, Dimension dimension)
 	{
-		public Unit Unit;
-		public string Description, ID;
-		public Dimension Dimension;
-		public Quantity(Unit unit, string description, string id, ValueType valueType, Dimension dimension) { Unit = unit; Description = description; ID = id; Dimension = dimension; }
+		public Unit Unit = unit;
+		public string Description = description, ID = id;
+		public ValueType ValueType = valueType;
+		public Dimension Dimension = dimension;
 	}
 
 	public class ExchangeItem { public ElementSet ElementSet; public Quantity Quantity; }

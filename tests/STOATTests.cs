@@ -39,7 +39,7 @@ public class STOATTests
 		Assert.Equal(("Inlet", "Works inlet", "Outlet", "Final effluent"), (input.ElementSet.ID, input.ElementSet.Description, output.ElementSet.ID, output.ElementSet.Description));
 		foreach (Quantity quantity in new[] { input.Quantity, output.Quantity })
 		{
-			Assert.Equal(("Flow", "Flow", "m3/d", "cubic metres per day", 1.0 / 86400, 0.0), (quantity.ID, quantity.Description, quantity.Unit.ID, quantity.Unit.Description, quantity.Unit.ConversionFactorToSI, quantity.Unit.OffSetToSI));
+			Assert.Equal(("Flow", "Flow", "Scalar", "m3/d", "cubic metres per day", 1.0 / 86400, 0.0), (quantity.ID, quantity.Description, $"{quantity.ValueType}", quantity.Unit.ID, quantity.Unit.Description, quantity.Unit.ConversionFactorToSI, quantity.Unit.OffSetToSI));
 			Assert.Equal(new double[] { 3, 0, -1, 0, 0, 0, 0 }, Enum.GetValues<DimensionBase>().Select(quantity.Dimension.GetPower));
 		}
 	}

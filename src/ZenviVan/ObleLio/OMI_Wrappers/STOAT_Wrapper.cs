@@ -44,7 +44,7 @@ namespace ObleLio.OMI
 
 			Ul = STOAT_In.Quantity.Description;
 			Uk = STOAT_In.Quantity.ID;
-			LInputExchangeItem.Quantity = new Quantity (LUnit, Ul, Uk, org.OpenMI.Standard.ValueType.Vector,Dim);
+			LInputExchangeItem.Quantity = new Quantity (LUnit, Ul, Uk, org.OpenMI.Standard.ValueType.Scalar,Dim);
 						
 			return LInputExchangeItem;
 		}
@@ -95,7 +95,7 @@ namespace ObleLio.OMI
 
 			Ul = STOAT_Out.Quantity.Description;
 			Uk = STOAT_Out.Quantity.ID;
-			LOutputExchangeItem.Quantity = new Quantity (LUnit, Ul, Uk, org.OpenMI.Standard.ValueType.Vector, Dim);
+			LOutputExchangeItem.Quantity = new Quantity (LUnit, Ul, Uk, org.OpenMI.Standard.ValueType.Scalar, Dim);
 									 
 			return LOutputExchangeItem;
 		}
