@@ -11,7 +11,7 @@ public class STOATTests
 
 	static IArgument[] Arguments()
 	{
-		return Program.Arguments(AppContext.BaseDirectory + "../../../../src/ZenviVan/ObleLio/OMI_Wrappers/STOAT.omi");
+		return Program.Arguments(AppContext.BaseDirectory + "../../../../src/ObleLio/OMI_Wrappers/STOAT.omi");
 	}
 
 	static STOAT Linked(params double[] flows)
