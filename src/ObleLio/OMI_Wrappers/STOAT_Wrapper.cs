@@ -51,8 +51,7 @@ namespace ObleLio.OMI
 
 		int org.OpenMI.Utilities.Wrapper.IEngine.GetInputExchangeItemCount()
 		{
-			int LCnt = LSTOAT.GetInputExchangeItemCount();
-			return LCnt;			
+			return LSTOAT.GetInputExchangeItemCount();
 		}
 
 		string org.OpenMI.Utilities.Wrapper.IEngine.GetModelDescription()
@@ -102,8 +101,7 @@ namespace ObleLio.OMI
 
 		int org.OpenMI.Utilities.Wrapper.IEngine.GetOutputExchangeItemCount()
 		{
-			int LCnt=LSTOAT.GetOutputExchangeItemCount ();
-			return LCnt;
+			return LSTOAT.GetOutputExchangeItemCount ();
 		}
 
 		ITimeSpan org.OpenMI.Utilities.Wrapper.IEngine.GetTimeHorizon()
@@ -134,26 +132,22 @@ namespace ObleLio.OMI
 
 		string org.OpenMI.Utilities.Wrapper.IRunEngine.GetComponentID()
 		{
-			string LID = LSTOAT.GetComponentID();
-			return LID;
+			return LSTOAT.GetComponentID();
 		}
 
 		ITime org.OpenMI.Utilities.Wrapper.IRunEngine.GetCurrentTime()
 		{
-			TimeStamp LCurrTime = new TimeStamp (LSTOAT.GetCurrentTime());
-			return LCurrTime;
+			return new TimeStamp (LSTOAT.GetCurrentTime());
 		}
 
 		ITimeStamp org.OpenMI.Utilities.Wrapper.IRunEngine.GetEarliestNeededTime()
 		{
-			TimeStamp LEarliestTime = new TimeStamp (LSTOAT.GetEarliestNeededTime());
-			return LEarliestTime;
+			return new TimeStamp (LSTOAT.GetEarliestNeededTime());
 		}
 
 		ITime org.OpenMI.Utilities.Wrapper.IRunEngine.GetInputTime(string QuantityID, string ElementSetID)
 		{
-			double LTime = LSTOAT.GetInputTime();
-			return new TimeStamp (LTime);
+			return new TimeStamp (LSTOAT.GetInputTime());
 		}
 
 		double org.OpenMI.Utilities.Wrapper.IRunEngine.GetMissingValueDefinition()
@@ -163,10 +157,8 @@ namespace ObleLio.OMI
 
 		IValueSet org.OpenMI.Utilities.Wrapper.IRunEngine.GetValues(string QuantityID, string ElementSetID)
 		{
-			double[] OutScalar;
 			STOAT_Val = LSTOAT.GetValues (QuantityID, ElementSetID);
-			OutScalar = new double[] {STOAT_Val.get_Values(0)};
-			return new ScalarSet (OutScalar);
+			return new ScalarSet (new double[] {STOAT_Val.get_Values(0)});
 		}
 
 		void org.OpenMI.Utilities.Wrapper.IRunEngine.Initialize(Hashtable properties)
@@ -213,8 +205,7 @@ namespace ObleLio.OMI
 
 		bool org.OpenMI.Utilities.Wrapper.IRunEngine.PerformTimeStep()
 		{
-			bool LStatus = LSTOAT.PerformTimeStep();
-			return LStatus;
+			return LSTOAT.PerformTimeStep();
 		}
 
 		void org.OpenMI.Utilities.Wrapper.IRunEngine.SetValues(string QuantityID, string ElementSetID, IValueSet values)
